@@ -1,0 +1,11 @@
+using Microsoft.Maui.Controls;
+
+namespace CALDATO.Mobile.AppMaui
+{
+    public class CustomEntry : Entry
+    {
+        public CustomEntry()
+        {
+        }
+    }
+}

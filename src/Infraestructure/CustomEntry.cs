@@ -1,0 +1,9 @@
+namespace CALDATO.Mobile.AppMaui.Infraestructure
+{
+    public class CustomEntry : Entry
+    {
+        public CustomEntry()
+        {
+        }
+    }
+}

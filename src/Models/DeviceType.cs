@@ -1,0 +1,8 @@
+namespace CALDATO.Mobile.AppMaui.Models
+{
+    public enum DeviceType
+    {
+        Android,
+        iOS
+    }
+}

@@ -1,0 +1,7 @@
+using _Microsoft.Android.Resource.Designer;
+
+namespace CALDATO.Mobile.AppMaui {
+	
+	public class Resource : ResourceConstant {
+	}
+}

@@ -1,0 +1,56 @@
+using System.Collections.ObjectModel;
+using System.Net.Http;
+using Newtonsoft.Json;
+using CALDATO.Mobile.AppMaui.Helpers;
+using CALDATO.Mobile.AppMaui.Models;
+
+namespace CALDATO.Mobile.AppMaui.Services;
+
+public class WebServiceMobile
+{
+    private static readonly string urlWebService = "https://adm.library-portal.example/api";
+
+    public WebServiceMobile()
+    {
+        
+    }
+
+    private HttpResponseMessage GetHttpResponseTerminalBiblioteca()
+    {
+        var client = new HttpClient();
+        var url = $"{urlWebService}/biblioteca/{CustomSettings.NumeroSerie}";
+        client.Timeout = new TimeSpan(0, 0, 10);
+        return client.GetAsync(url).Result;
+    }
+    
+    private HttpResponseMessage GetHttpResponseBibliotecas(string valor)
+    {
+        var client = new HttpClient();
+        var url = urlWebService + "/bibliotecas/" + valor;
+        client.Timeout = new TimeSpan(0, 0, 10);
+        return client.GetAsync(url).Result;
+    }
+
+    public TerminalBiblioteca ObterTerminalbiblioteca()
+    { 
+        return JsonConvert.DeserializeObject<TerminalBiblioteca>(GetHttpResponseTerminalBiblioteca().Content.ReadAsStringAsync().Result);
+    }
+
+    public ObservableCollection<Biblioteca> ObterListaBiblioteca(string valor)
+    {  
+        var response = GetHttpResponseBibliotecas(valor);
+        if (response.IsSuccessStatusCode)
+        {
+            return JsonConvert.DeserializeObject<ObservableCollection<Biblioteca>>(response.Content.ReadAsStringAsync().Result);
+        }
+        return null;
+    }
+
+    public static string Url
+    {
+        get
+        {
+            return string.Format(urlWebService, CustomSettings.NumeroSerie);
+        }
+    }
+}
