@@ -8,7 +8,7 @@ namespace CALDATO.Mobile.AppMaui.Services;
 
 public class WebServiceMobile
 {
-    private static readonly string urlWebService = "https://adm.library-portal.example/api";
+    private static readonly string urlWebService = Environment.GetEnvironmentVariable("CALDATO_PORTAL_URL") ?? "https://adm.library-portal.example/api";
 
     public WebServiceMobile()
     {
