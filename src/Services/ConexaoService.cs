@@ -46,9 +46,9 @@ namespace CALDATO.Mobile.AppMaui.Services
                     return StatusConexao.ConectadoComSucesso;
                 }
 
-                return StatusConexao.ServicoIndisponivel;
+                return StatusConexaoCorrente = StatusConexao.ServicoIndisponivel;
             }
-            return StatusConexao.SemConexaoInternet;
+            return StatusConexaoCorrente = StatusConexao.SemConexaoInternet;
         }
         
         public ObservableCollection<Biblioteca> ObterBibliotecas(string filtro)

@@ -118,6 +118,8 @@ namespace CALDATO.Mobile.AppMaui.Views
             string versaoMobile,
             HttpClientHandler httpClientHandler)
         {
+            if (CustomSettings.NumeroSerie != 0 && string.IsNullOrEmpty(url))
+                return;
             conexaoService.AbrirTerminalMobileEvent -= AbrirTerminalMobile;
             if (CustomSettings.NumeroSerie == 0)
             {
