@@ -22,7 +22,8 @@ namespace CALDATO.Mobile.AppMaui.Services
         {
             this.dominioTerminalMobile = dominioTerminalMobile;
             this.versaoMobile = versaoMobile;
-            httpClientHandler.AllowAutoRedirect = true;
+            if (!httpClientHandler.AllowAutoRedirect)
+                httpClientHandler.AllowAutoRedirect = true;
             httpClient = new HttpClient(httpClientHandler)
             {
                 Timeout = new TimeSpan(0, 0, 30)
