@@ -43,9 +43,9 @@ namespace Android.App
 
     public class Activity : Content.Context
     {
-        protected virtual void OnCreate(OS.Bundle? savedInstanceState) { }
+        protected virtual void OnCreate(OS.Bundle savedInstanceState) { }
 
-        internal void Criar() => OnCreate(null);
+        internal void Criar() => OnCreate(null!);
 
         public void StartActivity(Type type) => Dispositivo.Atual.IniciarAtividade(type);
 

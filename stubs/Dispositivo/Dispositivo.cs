@@ -51,7 +51,10 @@ public class Dispositivo
         Console.WriteLine(dispositivo.Iniciar());
         for (string? linha; (linha = Console.ReadLine()) != null;)
             if (linha.Trim().Length > 0)
-                Console.WriteLine($"> {linha}\n{dispositivo.Executar(linha)}");
+            {
+                Console.WriteLine("> " + linha);
+                Console.WriteLine(dispositivo.Executar(linha));
+            }
     }
 
     // The device starts the push service, the app's Application, then its launcher activity.

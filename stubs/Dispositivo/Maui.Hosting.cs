@@ -152,7 +152,7 @@ namespace Microsoft.Maui
 
     public class MauiAppCompatActivity : Android.App.Activity
     {
-        protected override void OnCreate(Android.OS.Bundle? savedInstanceState)
+        protected override void OnCreate(Android.OS.Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
             Controls.Application.Current?.SendStart();
