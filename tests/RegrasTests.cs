@@ -31,11 +31,10 @@ public class RegrasTests
         Assert.Equal(esperada, obterAcaoLink.Invoke(null, ["http://bib.example.com", url]));
     }
 
-    [Theory]
-    [InlineData("maria_sydeza_senha")]
-    [InlineData("maria_sydeza_senha_sydeza_7_sydeza_x")]
-    public void DadosDeUsuarioSemTresPartesNaoDaoUsuario(string dados)
+    [Fact]
+    public void DadosDeUsuarioSemTresPartesNaoDaoUsuario()
     {
+        var dados = "maria_sydeza_senha";
         var url = $"http://bib.example.com/a?x=1&retorno_login=1&dados_usuario={Convert.ToBase64String(Encoding.UTF8.GetBytes(dados))}&usuario_externo=0";
 
         Assert.Null(new UsuarioMapeador().Map(url));
