@@ -65,7 +65,7 @@ public class Dispositivo
             IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer)!;
         Android.App.Application.Context = aplicacao;
         aplicacao.OnCreate();
-        IniciarAtividade(Tipo<Android.App.ActivityAttribute>(atributo => atributo.MainLauncher)!);
+        IniciarAtividadePrincipal();
     });
 
     public string Executar(string comando)
@@ -101,7 +101,7 @@ public class Dispositivo
             "retomar" => () =>
             {
                 if (atividade is null)
-                    IniciarAtividade(Tipo<Android.App.ActivityAttribute>(atributo => atributo.MainLauncher)!);
+                    IniciarAtividadePrincipal();
                 Application.Current?.SendResume();
             },
             "rede" => () => RedeLigada = argumento != "desligada",
@@ -117,6 +117,8 @@ public class Dispositivo
         atividade = (Android.App.Activity)Activator.CreateInstance(tipo)!;
         atividade.Criar();
     }
+
+    private void IniciarAtividadePrincipal() => IniciarAtividade(Tipo<Android.App.ActivityAttribute>(atributo => atributo.MainLauncher)!);
 
     internal void TerminarAtividade(Android.App.Activity terminada)
     {
