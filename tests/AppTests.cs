@@ -39,6 +39,7 @@ public class AppTests
     {
         Assert.StartsWith("[MainActivity] InstituicaoPage", Iniciar().Tela());
         Assert.Contains("web: " + Site, Iniciar(101).Tela());
+        Assert.StartsWith("[MainActivity] FalhaConexaoPage", Iniciar(999).Tela());
     }
 
     [Fact]
@@ -69,6 +70,8 @@ public class AppTests
         Assert.Contains("2. imagem: carregada | texto: Biblioteca Setorial de Engenharia", tela);
         Assert.EndsWith("lista:", dispositivo.Executar("digitar BI"));
         Assert.EndsWith("lista:", dispositivo.Executar("digitar nenhuma"));
+        LigarPortal(false);
+        Assert.EndsWith("lista:", dispositivo.Executar("digitar BIB"));
     }
 
     [Fact]
@@ -84,6 +87,12 @@ public class AppTests
         dispositivo.Executar("tocar 1");
         Assert.Contains($"web: {Endereco}/terminal/202/mobile/busca.php?acesso=app&build_app=2", dispositivo.Executar("alerta Ok"));
         Assert.Contains("/terminal/202/", new Dispositivo(dispositivo.Pasta).Iniciar());
+
+        var semPortal = Iniciar();
+        semPortal.Executar("digitar Engenharia");
+        semPortal.Executar("tocar 1");
+        LigarPortal(false);
+        Assert.StartsWith("[MainActivity] FalhaConexaoPage", semPortal.Executar("alerta Ok"));
     }
 
     [Fact]

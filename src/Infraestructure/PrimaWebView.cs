@@ -226,6 +226,7 @@ namespace CALDATO.Mobile.AppMaui.Infraestructure
             return httpClient
                     .GetAsync(url)
                     .Result
+                    .EnsureSuccessStatusCode()
                     .Content
                     .ReadAsStringAsync()
                     .Result

@@ -66,7 +66,7 @@ namespace CALDATO.Mobile.AppMaui.Services
             var webService = new WebServiceMobile();
             var terminalBiblioteca = webService.ObterTerminalbiblioteca();
                     
-            if (_customConectivity.IsReachable(terminalBiblioteca.Url))
+            if (terminalBiblioteca != null && _customConectivity.IsReachable(terminalBiblioteca.Url))
             {
                 url = terminalBiblioteca.Url +
                       "&build_app=" + buildApp;

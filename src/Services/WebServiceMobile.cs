@@ -17,7 +17,7 @@ public class WebServiceMobile
 
     private HttpResponseMessage GetHttpResponseTerminalBiblioteca()
     {
-        var client = new HttpClient();
+        using var client = new HttpClient();
         var url = $"{urlWebService}/biblioteca/{CustomSettings.NumeroSerie}";
         client.Timeout = new TimeSpan(0, 0, 10);
         return client.GetAsync(url).Result;
@@ -25,23 +25,42 @@ public class WebServiceMobile
     
     private HttpResponseMessage GetHttpResponseBibliotecas(string valor)
     {
-        var client = new HttpClient();
-        var url = urlWebService + "/bibliotecas/" + valor;
+        using var client = new HttpClient();
+        var url = urlWebService + "/bibliotecas/" + Uri.EscapeDataString(valor);
         client.Timeout = new TimeSpan(0, 0, 10);
         return client.GetAsync(url).Result;
     }
 
     public TerminalBiblioteca ObterTerminalbiblioteca()
     { 
-        return JsonConvert.DeserializeObject<TerminalBiblioteca>(GetHttpResponseTerminalBiblioteca().Content.ReadAsStringAsync().Result);
+        try
+        {
+            using var response = GetHttpResponseTerminalBiblioteca();
+            if (response.IsSuccessStatusCode)
+            {
+                return JsonConvert.DeserializeObject<TerminalBiblioteca>(response.Content.ReadAsStringAsync().Result);
+            }
+        }
+        catch (Exception)
+        {
+            //Falha na requisição: terminal não obtido
+        }
+        return null;
     }
 
     public ObservableCollection<Biblioteca> ObterListaBiblioteca(string valor)
     {  
-        var response = GetHttpResponseBibliotecas(valor);
-        if (response.IsSuccessStatusCode)
+        try
         {
-            return JsonConvert.DeserializeObject<ObservableCollection<Biblioteca>>(response.Content.ReadAsStringAsync().Result);
+            using var response = GetHttpResponseBibliotecas(valor);
+            if (response.IsSuccessStatusCode)
+            {
+                return JsonConvert.DeserializeObject<ObservableCollection<Biblioteca>>(response.Content.ReadAsStringAsync().Result);
+            }
+        }
+        catch (Exception)
+        {
+            //Falha na requisição: nenhuma biblioteca listada
         }
         return null;
     }

@@ -38,7 +38,7 @@ public static class Servidor
         app.MapGet("/api/biblioteca/{numeroSerie}", (int numeroSerie, HttpRequest requisicao) =>
             bibliotecas.FirstOrDefault(biblioteca => biblioteca.NumeroSerie == numeroSerie) is { } biblioteca
                 ? Results.Json(new { biblioteca.VersaoMobile, Dominio = Dominio(requisicao, biblioteca) })
-                : Results.Json(new { }, statusCode: 404));
+                : Results.NotFound());
 
         app.MapGet("/terminal/{numeroSerie}/mobile/{pagina}", (int numeroSerie, string pagina, int? codigo, string? termo, HttpRequest requisicao) =>
         {
