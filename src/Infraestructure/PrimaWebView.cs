@@ -36,7 +36,7 @@ namespace CALDATO.Mobile.AppMaui.Infraestructure
         {
             if (_primeiroAcesso)
             {
-                this.SingleSignon();
+                this.SingleSignOn();
                 _primeiroAcesso = false;
                 return;
             }
@@ -233,7 +233,7 @@ namespace CALDATO.Mobile.AppMaui.Infraestructure
                     .Trim();
         }
 
-        public void SingleSignon()
+        public void SingleSignOn()
         {
             var usuario = DependencyService.Get<IDadosDevice>().GetAppUsuario();
 
@@ -263,7 +263,7 @@ namespace CALDATO.Mobile.AppMaui.Infraestructure
             gerenciaTokenService.RegistrarToken(usuario.Codigo, dispositivoTipo, novoTokenDispositivo, ultimoTokenDispositivo);
         }
 
-        private void DesregisrtarToken()
+        private void DesregistrarToken()
         {
             var dispositivoToken = CustomSettings.DeviceToken;
 
@@ -286,7 +286,7 @@ namespace CALDATO.Mobile.AppMaui.Infraestructure
         {
             DependencyService.Get<IDadosDevice>().RemoveAppUsuario();
 
-            this.DesregisrtarToken();
+            this.DesregistrarToken();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace CALDATO.Mobile.AppMaui.Services
 {
     public class ConexaoService
     {
-        private readonly CustomConnectivity _customConectivity;
+        private readonly CustomConnectivity _customConnectivity;
         private readonly string buildApp;
         private readonly HttpClientHandler _httpClientHandler;
 
@@ -16,7 +16,7 @@ namespace CALDATO.Mobile.AppMaui.Services
         {
             this.buildApp = buildApp;
             _httpClientHandler = httpClientHandler;
-            this._customConectivity = new CustomConnectivity(httpClientHandler);
+            this._customConnectivity = new CustomConnectivity(httpClientHandler);
         }
         
         public delegate void AbrirTerminalMobileEventHandler(string url, string dominio, string versaoMobile, HttpClientHandler httpClientHandler);
@@ -38,9 +38,9 @@ namespace CALDATO.Mobile.AppMaui.Services
 
         public StatusConexao VerificaStatusConexao()
         {
-            if (_customConectivity.IsConnected)
+            if (_customConnectivity.IsConnected)
             {
-                if(_customConectivity.IsReachable(WebServiceMobile.Url + "/versao"))
+                if(_customConnectivity.IsReachable(WebServiceMobile.Url + "/versao"))
                 {
                     AbrirTerminalMobile(string.Empty, string.Empty, string.Empty, _httpClientHandler);
                     return StatusConexao.ConectadoComSucesso;
@@ -64,9 +64,9 @@ namespace CALDATO.Mobile.AppMaui.Services
             versaoMobile = null;
 
             var webService = new WebServiceMobile();
-            var terminalBiblioteca = webService.ObterTerminalbiblioteca();
+            var terminalBiblioteca = webService.ObterTerminalBiblioteca();
                     
-            if (terminalBiblioteca != null && _customConectivity.IsReachable(terminalBiblioteca.Url))
+            if (terminalBiblioteca != null && _customConnectivity.IsReachable(terminalBiblioteca.Url))
             {
                 url = terminalBiblioteca.Url +
                       "&build_app=" + buildApp;

@@ -31,7 +31,7 @@ public class WebServiceMobile
         return client.GetAsync(url).Result;
     }
 
-    public TerminalBiblioteca ObterTerminalbiblioteca()
+    public TerminalBiblioteca ObterTerminalBiblioteca()
     { 
         try
         {

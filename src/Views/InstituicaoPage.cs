@@ -18,7 +18,7 @@ namespace CALDATO.Mobile.AppMaui.Views
             _conexaoService = conexaoService;
             
             var searchBar = CriarFiltroInstituicao();
-            var listBibliotecas = CriarlistaBiblioteca();
+            var listBibliotecas = CriarListaBiblioteca();
 
             var stackLayout = new StackLayout
             {
@@ -47,7 +47,7 @@ namespace CALDATO.Mobile.AppMaui.Views
             return entryFiltroInstituicao;
         }
 
-        private ListView CriarlistaBiblioteca()
+        private ListView CriarListaBiblioteca()
         {
             var _listView = new ListView
             {

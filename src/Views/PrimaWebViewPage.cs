@@ -29,6 +29,6 @@ public class PrimaWebViewPage : ContentPage
     
     public void SingleSignOn()
     {
-        primaWebView.SingleSignon();
+        primaWebView.SingleSignOn();
     }
 }
