@@ -11,17 +11,17 @@ namespace CALDATO.Mobile.AppMaui
     {
         protected override AppCompatEditText CreatePlatformView()
         {
-            var entryHandler = base.CreatePlatformView();
+            var editText = base.CreatePlatformView();
 
             var border = new GradientDrawable();
             border.SetCornerRadius(15);
             border.SetColor(Android.Graphics.Color.White);
 
-            entryHandler.SetBackground(border);
+            editText.SetBackground(border);
 
-            entryHandler.SetHintTextColor(ColorStateList.ValueOf(Android.Graphics.Color.Gray));
+            editText.SetHintTextColor(ColorStateList.ValueOf(Android.Graphics.Color.Gray));
 
-            return entryHandler;
+            return editText;
         }
     }
 }

@@ -182,14 +182,14 @@ namespace CALDATO.Mobile.AppMaui.Infraestructure
             //Apenas Android
             if (DeviceInfo.Platform == DevicePlatform.Android)
             {
-                var dependencyService = DependencyService.Get<IDownloadArquivo>();
+                var downloadArquivo = DependencyService.Get<IDownloadArquivo>();
 
                 bool obteveNomeArquivo = ObterNomeArquivo(url, out string nomeArquivo);
 
                 if (!obteveNomeArquivo)
                     return;
 
-                dependencyService.Download(url, nomeArquivo);            
+                downloadArquivo.Download(url, nomeArquivo);            
             }
         }
 

@@ -17,8 +17,8 @@ public class Biblioteca
             if (LogoMiniatura == null)
                 return null;
 
-            var ImageFotoBase64 = Convert.FromBase64String(LogoMiniatura);
-            return ImageSource.FromStream(() => new MemoryStream(ImageFotoBase64));
+            var bytesLogo = Convert.FromBase64String(LogoMiniatura);
+            return ImageSource.FromStream(() => new MemoryStream(bytesLogo));
         }
     }
 }

@@ -49,7 +49,7 @@ namespace CALDATO.Mobile.AppMaui.Views
 
         private ListView CriarListaBiblioteca()
         {
-            var _listView = new ListView
+            var listView = new ListView
             {
                 BackgroundColor = Colors.Transparent,
                 Margin = new Thickness(10, 10),
@@ -101,14 +101,14 @@ namespace CALDATO.Mobile.AppMaui.Views
                 })
             };
             
-            this._listView = _listView;
-            _listView.ItemTapped += (sender, args) =>
+            _listView = listView;
+            listView.ItemTapped += (sender, args) =>
             {
                 Biblioteca biblioteca = args.Item as Biblioteca;
                 OnSelectionAsync(biblioteca);
             };
 
-            return _listView;
+            return listView;
         }
 
         private void EditTextChanged(object sender, TextChangedEventArgs e)
