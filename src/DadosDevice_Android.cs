@@ -55,7 +55,6 @@ namespace CALDATO.Mobile.AppMaui
         public Usuario GetAppUsuario()
         {
             var sharedPreferences = PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context);
-            sharedPreferences.Edit();
 
             var usuarioMapeador = new UsuarioMapeador();
             return usuarioMapeador.Map

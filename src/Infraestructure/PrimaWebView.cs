@@ -219,9 +219,7 @@ namespace CALDATO.Mobile.AppMaui.Infraestructure
         {
             var httpClient = new HttpClient(_httpClientHandler);
 
-            TimeSpan timeOut = new TimeSpan(0, 0, 10);
-
-            httpClient.Timeout = timeOut;
+            httpClient.Timeout = new TimeSpan(0, 0, 10);
 
             return httpClient
                     .GetAsync(url)

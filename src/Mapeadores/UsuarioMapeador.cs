@@ -60,8 +60,7 @@ namespace CALDATO.Mobile.AppMaui.Mapeadores
         {
             if (!string.IsNullOrEmpty(param))
             {
-                var b64 = new byte[param.Length];
-                b64 = Convert.FromBase64String(param);
+                var b64 = Convert.FromBase64String(param);
                 return Encoding.UTF8.GetString(b64, 0, b64.Length);
             }
             return string.Empty;

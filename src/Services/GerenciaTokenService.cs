@@ -37,8 +37,8 @@ namespace CALDATO.Mobile.AppMaui.Services
                         { "tipo" , "1" },
                         { "codigoUsuario", $"{codigoUsuario}" },
                         { "deviceType", $"{(int)deviceType}" },
-                        { "token", $"{token}" ?? "" },
-                        { "lastToken", $"{lastToken}" ?? "" }
+                        { "token", token ?? "" },
+                        { "lastToken", lastToken ?? "" }
                     };
 
             try
