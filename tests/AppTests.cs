@@ -6,7 +6,7 @@ using static CALDATO.Mobile.AppMaui.Tests.Ambiente;
 
 namespace CALDATO.Mobile.AppMaui.Tests;
 
-// One test a job (shared/jobs.md), from the start on the stand-in device against the portal stand-in.
+// What the user does, from the start on the stand-in device against the portal stand-in.
 // The links of a library's first page: 1 busca, 2 Entrar, 3 Sair (retorno_login=0), 4 Sair (#/logout), 5 Ver PDF,
 // 6 Abrir fora do app, 7 site externo, 8 barcodescanner, 9 Baixar regulamento.pdf.
 public class AppTests

@@ -9,7 +9,7 @@ using static CALDATO.Mobile.AppMaui.Tests.Ambiente;
 
 namespace CALDATO.Mobile.AppMaui.Tests;
 
-// The rules that the jobs rest on.
+// The rules under those screens: the link actions, the login data and the saved password.
 public class RegrasTests
 {
     [Theory]
