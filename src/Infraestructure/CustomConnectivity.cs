@@ -22,9 +22,9 @@ public class CustomConnectivity
             {
                 Timeout = new TimeSpan(0,0, 10)
             };
-            var getAsyncResult = httpClient.GetAsync(url).Result;
+            var response = httpClient.GetAsync(url).Result;
             
-            return getAsyncResult.IsSuccessStatusCode;
+            return response.IsSuccessStatusCode;
         }
         catch (Exception)
         {

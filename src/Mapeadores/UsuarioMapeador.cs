@@ -60,8 +60,8 @@ namespace CALDATO.Mobile.AppMaui.Mapeadores
         {
             if (!string.IsNullOrEmpty(param))
             {
-                var b64 = Convert.FromBase64String(param);
-                return Encoding.UTF8.GetString(b64, 0, b64.Length);
+                var bytes = Convert.FromBase64String(param);
+                return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
             }
             return string.Empty;
         }
